@@ -12,8 +12,7 @@ namespace HomeFinance.Core.Common
         public bool IsFailure => !IsSuccess;
         public string? Error { get; protected set; }
         /// <summary>
-        /// Starts as an empty list so enumerating it never meets null when the single-message
-        /// constructor was used.
+        /// Holds every failure message, also the single one given to Error; empty on success.
         /// </summary>
         public IEnumerable<string> Errors { get; protected set; } = new List<string>();
 
@@ -21,6 +20,10 @@ namespace HomeFinance.Core.Common
         {
             IsSuccess = isSuccess;
             Error = error;
+            if (error != null)
+            {
+                Errors = new List<string> { error };
+            }
         }
 
         /// <summary>
@@ -35,5 +38,26 @@ namespace HomeFinance.Core.Common
         public static Result Success() => new Result(true, (string?)null);
         public static Result Failure(string error) => new Result(false, error);
         public static Result Failure(IEnumerable<string> errors) => new Result(false, errors);
+    }
+
+    /// <summary>
+    /// Result that carries a value in Data on success.
+    /// </summary>
+    public class Result<T> : Result
+    {
+        public T? Data { get; private set; }
+
+        private Result(bool isSuccess, T? data, string? error) : base(isSuccess, error)
+        {
+            Data = data;
+        }
+
+        private Result(IEnumerable<string> errors) : base(false, errors)
+        {
+        }
+
+        public static Result<T> Success(T data) => new Result<T>(true, data, null);
+        public static new Result<T> Failure(string error) => new Result<T>(false, default, error);
+        public static new Result<T> Failure(IEnumerable<string> errors) => new Result<T>(errors);
     }
 }

@@ -1,0 +1,12 @@
+namespace HomeFinance.Core.DTOs;
+
+public class CreateBudgetDto
+{
+    public int CategoryId { get; set; }
+
+    public decimal Amount { get; set; }
+
+    public int Month { get; set; }
+
+    public int Year { get; set; }
+}

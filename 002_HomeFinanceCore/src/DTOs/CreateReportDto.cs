@@ -1,0 +1,18 @@
+using HomeFinance.Core.Models;
+
+namespace HomeFinance.Core.DTOs;
+
+public class CreateReportDto
+{
+    public ReportType ReportType { get; set; }
+
+    public DateTime StartDate { get; set; }
+
+    public DateTime EndDate { get; set; }
+
+    public decimal TotalIncome { get; set; }
+
+    public decimal TotalExpense { get; set; }
+
+    public decimal Balance { get; set; }
+}

@@ -1,0 +1,20 @@
+namespace HomeFinance.Core.Models;
+
+public class Report
+{
+    public int Id { get; set; }
+
+    public ReportType ReportType { get; set; }
+
+    public DateTime StartDate { get; set; }
+
+    public DateTime EndDate { get; set; }
+
+    public decimal TotalIncome { get; set; }
+
+    public decimal TotalExpense { get; set; }
+
+    public decimal Balance { get; set; }
+
+    public DateTime GeneratedAt { get; set; }
+}

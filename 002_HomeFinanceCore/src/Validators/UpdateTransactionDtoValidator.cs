@@ -1,0 +1,16 @@
+using FluentValidation;
+using HomeFinance.Core.DTOs;
+
+namespace HomeFinance.Core.Validators;
+
+public class UpdateTransactionDtoValidator : AbstractValidator<UpdateTransactionDto>
+{
+    public UpdateTransactionDtoValidator()
+    {
+        RuleFor(x => x.Id).GreaterThan(0);
+        RuleFor(x => x.Type).IsInEnum();
+        RuleFor(x => x.Amount).GreaterThan(0);
+        RuleFor(x => x.Description).NotEmpty();
+        RuleFor(x => x.CategoryId).GreaterThan(0);
+    }
+}
