@@ -341,8 +341,6 @@ public class DashboardViewModel : BaseViewModel
                     .Take(5)
                     .ToList();
                 
-                // With no expenses this month, the previous month's bar chart is left in place and
-                // is not cleared.
                 if (categoryExpenses.Any())
                 {
                     var model = new PlotModel { Title = "Top 5 kategorii wydatków" };
@@ -373,6 +371,10 @@ public class DashboardViewModel : BaseViewModel
                     
                     model.Series.Add(barSeries);
                     CategoryChartModel = model;
+                }
+                else
+                {
+                    CategoryChartModel = new PlotModel { Title = "Top 5 kategorii wydatków" };
                 }
             }
         }

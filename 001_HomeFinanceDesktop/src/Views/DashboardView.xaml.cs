@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace HomeFinance.Desktop.Views;
+
+public partial class DashboardView : UserControl
+{
+    public DashboardView()
+    {
+        InitializeComponent();
+    }
+}
