@@ -37,10 +37,13 @@ public class Repository<T> : IRepository<T> where T : class
         return entity;
     }
 
+    /// <summary>
+    /// Saves this entity alone; a category loaded beside it is not written back.
+    /// </summary>
     public async Task UpdateAsync(T entity, CancellationToken cancellationToken = default)
     {
         await using var context = await ContextFactory.CreateDbContextAsync(cancellationToken);
-        context.Set<T>().Update(entity);
+        context.Entry(entity).State = EntityState.Modified;
         await context.SaveChangesAsync(cancellationToken);
     }
 
