@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Windows;
+using System.Windows.Markup;
 using System.Windows.Threading;
 using FluentValidation;
 using HomeFinance.Core.DTOs;
@@ -25,6 +27,11 @@ public partial class App : Application
 {
     protected override async void OnStartup(StartupEventArgs e)
     {
+        // Amounts are typed and shown in the system's culture (12,50 in Polish), and a TextBox
+        // keeps a separator that does not convert yet.
+        FrameworkCompatibilityPreferences.KeepTextBoxDisplaySynchronizedWithTextProperty = false;
+        FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement),
+            new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
         base.OnStartup(e);
         DispatcherUnhandledException += OnDispatcherUnhandledException;
 
@@ -32,8 +39,10 @@ public partial class App : Application
         Directory.CreateDirectory(dataFolder);
 
         var services = new ServiceCollection();
+        // Without pooling each connection closes when its call ends, so the writes leave the
+        // -wal file for HomeFinance.db itself, the one file that backup copies and restore replaces.
         services.AddDbContextFactory<HomeFinanceDbContext>(options =>
-            options.UseSqlite($"Data Source={Path.Combine(dataFolder, "HomeFinance.db")}"));
+            options.UseSqlite($"Data Source={Path.Combine(dataFolder, "HomeFinance.db")};Pooling=False"));
         services.AddLogging(logging => logging.AddDebug());
 
         services.AddSingleton<ITransactionRepository, TransactionRepository>();
@@ -89,11 +98,12 @@ public partial class App : Application
 
     /// <summary>
     /// Shows the error, such as the store refusing to delete a category that transactions use,
-    /// and lets the program go on.
+    /// and lets the program go on; a failure before the main window opens ends the program.
     /// </summary>
     private void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
     {
         MessageBox.Show($"Wystąpił błąd:\n{e.Exception.GetBaseException().Message}", "Błąd", MessageBoxButton.OK, MessageBoxImage.Error);
         e.Handled = true;
+        if (MainWindow == null) Shutdown();
     }
 }
