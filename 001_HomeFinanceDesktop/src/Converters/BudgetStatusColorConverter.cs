@@ -33,7 +33,7 @@ namespace HomeFinance.Desktop.Converters
             if (value is decimal percentage)
             {
                 // Limits are inclusive: 50 stays green, 75 yellow, 90 orange, and anything above
-                // 90 up to 150 is red.
+                // 90 is red.
                 if (percentage >= 0 && percentage <= 150)
                 {
                     if (percentage <= 50)
@@ -64,8 +64,8 @@ namespace HomeFinance.Desktop.Converters
                 }
                 else
                 {
-                    // Powyżej 150% - zielony
-                    return new SolidColorBrush(Color.FromRgb(0x27, 0xAE, 0x60));
+                    // Powyżej 150% - czerwony
+                    return new SolidColorBrush(Color.FromRgb(0xE7, 0x4C, 0x3C));
                 }
             }
 
@@ -103,7 +103,7 @@ namespace HomeFinance.Desktop.Converters
                 }
                 else
                 {
-                    return Color.FromRgb(0x27, 0xAE, 0x60);
+                    return Color.FromRgb(0xE7, 0x4C, 0x3C);
                 }
             }
 
