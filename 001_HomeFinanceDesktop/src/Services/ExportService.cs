@@ -89,7 +89,7 @@ namespace HomeFinance.Desktop.Services
                           $"{t.Date:dd.MM.yyyy}," +
                           $"{t.Type}," +
                           $"{t.Amount.ToString("F2", CultureInfo.InvariantCulture)}," +
-                          $"\"{t.CategoryName}\"," +
+                          $"\"{t.CategoryName.Replace("\"", "\"\"")}\"," +
                           $"\"{t.Description.Replace("\"", "\"\"")}\"";
                 writer.WriteLine(line);
             }
