@@ -301,6 +301,9 @@ public class ReportViewModel : BaseViewModel
 
     private async Task SaveReportAsync(object? parameter)
     {
+        // Generated for the dates shown, so the stored totals are those of the stored period.
+        await GenerateReportAsync();
+
         // This repeats the CanExecute condition so that calling the command directly still refuses
         // an empty report.
         if (!FilteredTransactions.Any())
@@ -314,8 +317,6 @@ public class ReportViewModel : BaseViewModel
         // button set it.
         var reportType = DetermineReportType(StartDate, EndDate);
 
-        // The stored totals are the ones last computed by GenerateReportAsync, not values
-        // recomputed from the current date fields.
         var createDto = new CreateReportDto
         {
             ReportType = reportType,
