@@ -186,9 +186,11 @@ public class BudgetViewModel : BaseViewModel
 
     private async Task LoadBudgetsAsync(object? parameter = null)
     {
-        var result = await _budgetService.GetByMonthYearAsync(FilterMonth, FilterYear);
-        // On failure the current list stays as it is, with no message shown.
-        if (result.IsSuccess && result.Data != null)
+        var (month, year) = (FilterMonth, FilterYear);
+        var result = await _budgetService.GetByMonthYearAsync(month, year);
+        // On failure the current list stays as it is, with no message shown; so it does when the
+        // filter changed while this load ran, and the later load fills it.
+        if (result.IsSuccess && result.Data != null && month == FilterMonth && year == FilterYear)
         {
             Budgets.Clear();
             foreach (var budget in result.Data)

@@ -63,7 +63,8 @@ public class DashboardViewModel : BaseViewModel
         set 
         { 
             // Changing the year reloads the month totals and also the whole-year trend chart. Two
-            // quick changes can start overlapping loads, and whichever finishes last wins.
+            // quick changes can start overlapping loads; one that ends after the selection changed
+            // sets nothing.
             if (SetProperty(ref _selectedYear, value))
             {
                 LoadStatisticsAsync();
@@ -117,7 +118,7 @@ public class DashboardViewModel : BaseViewModel
     /// <summary>
     /// Runs three queries for one selection: the month, then the year, then the month again with
     /// the categories. If the month query fails or returns null, no value or chart changes and the
-    /// previous month's figures stay on screen.
+    /// previous month's figures stay on screen; the same holds once another month is selected.
     /// </summary>
     private async Task LoadStatisticsAsync()
     {
@@ -131,7 +132,7 @@ public class DashboardViewModel : BaseViewModel
 
             var result = await _transactionService.GetByDateRangeAsync(firstDay, lastDay);
             
-            if (result.IsSuccess && result.Data != null)
+            if (result.IsSuccess && result.Data != null && firstDay == new DateTime(SelectedYear, SelectedMonth, 1))
             {
                 var transactions = result.Data;
                 
@@ -217,7 +218,7 @@ public class DashboardViewModel : BaseViewModel
             var lastDayOfYear = new DateTime(SelectedYear, 12, 31);
             
             var result = await _transactionService.GetByDateRangeAsync(firstDayOfYear, lastDayOfYear);
-            if (result.IsSuccess && result.Data != null)
+            if (result.IsSuccess && result.Data != null && firstDayOfYear.Year == SelectedYear)
             {
                 var transactions = result.Data;
                 
@@ -322,7 +323,8 @@ public class DashboardViewModel : BaseViewModel
             var categoryResult = await _categoryService.GetAllAsync();
             
             if (transactionResult.IsSuccess && transactionResult.Data != null && 
-                categoryResult.IsSuccess && categoryResult.Data != null)
+                categoryResult.IsSuccess && categoryResult.Data != null &&
+                firstDay == new DateTime(SelectedYear, SelectedMonth, 1))
             {
                 var transactions = transactionResult.Data;
                 // ToDictionary throws on duplicate category ids; the catch below would then show
