@@ -216,20 +216,34 @@ namespace HomeFinance.Desktop.ViewModels
         /// </summary>
         private async Task LoadTransactionsAsync()
         {
-            // When loading fails, the current list and totals stay as they were, and no error is
-            // set.
-            var result = await _transactionService.GetAllAsync();
-            if (result.IsSuccess && result.Data != null)
+            // When loading fails, the current list and totals stay as they were, and the error is
+            // shown and logged.
+            try
             {
-                Transactions.Clear();
-                foreach (var transaction in result.Data)
+                var result = await _transactionService.GetAllAsync();
+                if (result.IsSuccess && result.Data != null)
                 {
-                    Transactions.Add(transaction);
-                }
+                    Transactions.Clear();
+                    foreach (var transaction in result.Data)
+                    {
+                        Transactions.Add(transaction);
+                    }
 
-                // Totals are always recomputed from the freshly loaded list, so they match what is
-                // shown.
-                CalculateSummary();
+                    // Totals are always recomputed from the freshly loaded list, so they match what
+                    // is shown.
+                    CalculateSummary();
+                }
+                else
+                {
+                    var errorMessages = string.Join(", ", result.Errors);
+                    SetError($"Błąd ładowania transakcji: {errorMessages}");
+                    _loggingService?.LogError("Failed to load transactions: {Error}", errorMessages);
+                }
+            }
+            catch (Exception ex)
+            {
+                SetError("Wystąpił nieoczekiwany błąd podczas ładowania transakcji");
+                _loggingService?.LogError(ex, "Unexpected error loading transactions");
             }
         }
 
