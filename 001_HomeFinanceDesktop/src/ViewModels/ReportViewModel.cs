@@ -128,7 +128,13 @@ public class ReportViewModel : BaseViewModel
         ExportToCsvCommand = new AsyncRelayCommand<object>(
             async param => await ExportToCsvAsync(param),
             _ => FilteredTransactions.Any());
-        PrintReportCommand = new RelayCommand<object>(PrintReport, _ => FilteredTransactions.Any());
+        // Printing, like saving and exporting, first generates for the dates shown, so the printed
+        // period, rows and totals belong together.
+        PrintReportCommand = new AsyncRelayCommand<object>(async param =>
+        {
+            await GenerateReportAsync();
+            PrintReport(param);
+        }, _ => FilteredTransactions.Any());
         SetCurrentMonthCommand = new RelayCommand<object>(_ => SetCurrentMonth());
         SetCurrentYearCommand = new RelayCommand<object>(_ => SetCurrentYear());
         SetLastMonthCommand = new RelayCommand<object>(_ => SetLastMonth());
@@ -211,6 +217,9 @@ public class ReportViewModel : BaseViewModel
 
     private async Task ExportToExcelAsync(object? parameter)
     {
+        // Generated for the dates shown, so the file named after them holds their rows.
+        await GenerateReportAsync();
+
         var saveDialog = new SaveFileDialog
         {
             Filter = "Excel Files (*.xlsx)|*.xlsx",
@@ -245,6 +254,8 @@ public class ReportViewModel : BaseViewModel
 
     private async Task ExportToCsvAsync(object? parameter)
     {
+        await GenerateReportAsync();
+
         var saveDialog = new SaveFileDialog
         {
             Filter = "CSV Files (*.csv)|*.csv",
