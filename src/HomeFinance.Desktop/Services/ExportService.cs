@@ -207,7 +207,7 @@ namespace HomeFinance.Desktop.Services
             table.Columns.Add(new TableColumn { Width = new GridLength(200) });  // Opis
 
             // Nagłówek tabeli
-            var headerRowGroup = new TableRowGroup();
+            var rowGroup = new TableRowGroup();
             var headerRow = new TableRow { Background = Brushes.LightGray };
 
             headerRow.Cells.Add(CreateTableCell("ID", true));
@@ -217,7 +217,7 @@ namespace HomeFinance.Desktop.Services
             headerRow.Cells.Add(CreateTableCell("Kategoria", true));
             headerRow.Cells.Add(CreateTableCell("Opis", true));
 
-            headerRowGroup.Rows.Add(headerRow);
+            rowGroup.Rows.Add(headerRow);
 
             // Wiersze danych
             foreach (var transaction in transactions)
@@ -225,7 +225,7 @@ namespace HomeFinance.Desktop.Services
                 var row = new TableRow();
 
                 // Co drugi wiersz podświetlony
-                if (headerRowGroup.Rows.Count % 2 == 0)
+                if (rowGroup.Rows.Count % 2 == 0)
                 {
                     row.Background = Brushes.WhiteSmoke;
                 }
@@ -251,10 +251,10 @@ namespace HomeFinance.Desktop.Services
                 row.Cells.Add(CreateTableCell(transaction.CategoryName));
                 row.Cells.Add(CreateTableCell(transaction.Description));
 
-                headerRowGroup.Rows.Add(row);
+                rowGroup.Rows.Add(row);
             }
 
-            table.RowGroups.Add(headerRowGroup);
+            table.RowGroups.Add(rowGroup);
             document.Blocks.Add(table);
 
             return document;
